@@ -565,9 +565,9 @@ end ";
 
         private void btnLtoRALL_Click(object sender, EventArgs e)
         {
-            // Items are removed from the same collection being enumerated. Unlike the single-item
-            // buttons, this is not gated by CouldMove.
-            foreach (ListViewItem item in lvSource.Items)
+            // A copy of the items is walked, as they are removed from lvSource. Unlike the
+            // single-item buttons, this is not gated by CouldMove.
+            foreach (ListViewItem item in new System.Collections.ArrayList(lvSource.Items))
             {
                 lvSource.Items.Remove(item);
                 lvDestination.Items.Add(item);
@@ -576,7 +576,7 @@ end ";
 
         private void btnRtoLALL_Click(object sender, EventArgs e)
         {
-            foreach (ListViewItem item in lvDestination.Items)
+            foreach (ListViewItem item in new System.Collections.ArrayList(lvDestination.Items))
             {
                 lvDestination.Items.Remove(item);
                 lvSource.Items.Add(item);
