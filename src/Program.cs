@@ -11,7 +11,7 @@ namespace datamove
         /// user, port, password.
         /// </summary>
         [STAThread]
-        public static void Main(string[] args)
+        static void Main(string[] args)
         {
             BeforeMove.FireBirdTest(args[0], args[1], args[2], args[3]);
             string firebirdString = BeforeMove.SConStr;

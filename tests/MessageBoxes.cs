@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -29,7 +30,7 @@ namespace datamove.tests
                 Thread.Sleep(100);
                 try
                 {
-                    foreach (Form form in new List<Form>(Application.OpenForms.Cast()))
+                    foreach (Form form in Application.OpenForms.OfType<Form>().ToList())
                     {
                         if (form.GetType().DeclaringType == typeof(MessageBox) && form.IsHandleCreated && closing.Add(form))
                         {
@@ -43,11 +44,6 @@ namespace datamove.tests
                     // OpenForms changed while it was copied: look again.
                 }
             }
-        }
-
-        static IEnumerable<Form> Cast(this FormCollection forms)
-        {
-            foreach (Form form in forms) yield return form;
         }
 
         /// <summary>Returns the texts closed since the last call.</summary>

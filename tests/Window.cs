@@ -22,7 +22,7 @@ namespace datamove.tests
 
         public readonly string FirebirdFile = Path.Combine(Path.GetTempPath(), "datamove_test_" + Guid.NewGuid().ToString("N") + ".fdb");
         public readonly List<string> StartMessages;
-        public readonly Form Form;
+        public Form Form;
 
         public Window()
         {
@@ -60,16 +60,15 @@ namespace datamove.tests
             var ui = new Thread(() => typeof(DatamoveForm).Assembly.EntryPoint.Invoke(null, new object[] { args })) { IsBackground = true };
             ui.SetApartmentState(ApartmentState.STA);
             ui.Start();
-            Form = Until(() => Application.OpenForms.OfType<DatamoveForm>().FirstOrDefault(f => f.IsHandleCreated));
+            Until(() => (Form = Application.OpenForms.OfType<DatamoveForm>().FirstOrDefault(f => f.IsHandleCreated)) != null);
             StartMessages = MessageBoxes.Take();
         }
 
-        public static T Until<T>(Func<T> found) where T : class
+        public static void Until(Func<bool> done)
         {
             for (int i = 0; i < 600; i++)
             {
-                T value = found();
-                if (value != null) return value;
+                if (done()) return;
                 Thread.Sleep(100);
             }
             throw new TimeoutException();
@@ -150,7 +149,7 @@ namespace datamove.tests
         {
             MessageBoxes.Take();
             Click("btnMove");
-            Until(() => Ui(() => Control<Button>("btnMove").Enabled && Control<Button>("btnLtoR").Enabled) ? "" : null);
+            Until(() => Ui(() => Control<Button>("btnMove").Enabled && Control<Button>("btnLtoR").Enabled));
             return MessageBoxes.Take();
         }
 
