@@ -14,7 +14,6 @@ namespace datamove
         public MySqlConnection m_conn;
         private MySqlCommand Mysqlcmd;
         private MySqlTransaction Mysqltran;
-        public string connectionString = "";
 
         /// <summary>
         /// 构造方法
@@ -23,7 +22,6 @@ namespace datamove
         {
             this.m_conn = new MySqlConnection(strconn);
             m_conn.Open();
-            this.connectionString = m_conn.ConnectionString;
         }
 
         public bool startTran()
