@@ -81,9 +81,14 @@ namespace datamove
             catch (FirebirdSql.Data.FirebirdClient.FbException ex)
             {
                 tran.Rollback();
-                // Only Firebird errors are rolled back and rethrown with their full text; other
-                // exception types escape without a rollback.
+                // Firebird errors are rethrown with their full text; other exception types are
+                // rolled back too and escape as they are.
                 throw new System.ApplicationException(ex.ToString());
+            }
+            catch (Exception)
+            {
+                tran.Rollback();
+                throw;
             }
             finally
             {
@@ -100,10 +105,8 @@ namespace datamove
         {
             try
             {
-                Fbcmd = new FirebirdSql.Data.FirebirdClient.FbCommand(query, m_conn);
-
                 // Text starting with "PROCEDURE" gets "EXECUTE " added in front before it runs as
-                // a stored procedure. The command made above is replaced without being disposed.
+                // a stored procedure.
                 if (query.ToUpper().Trim().StartsWith("PROCEDURE"))
                 {
                     query = "EXECUTE " + query;
@@ -128,6 +131,7 @@ namespace datamove
             }
             catch (FirebirdSql.Data.FirebirdClient.FbException ex)
             {
+                return -1;
             }
             finally
             {
@@ -183,6 +187,7 @@ namespace datamove
             }
             catch (FirebirdSql.Data.FirebirdClient.FbException ex)
             {
+                return -1;
             }
             finally
             {
@@ -220,6 +225,14 @@ namespace datamove
             catch
             {
                 return 0;
+            }
+            finally
+            {
+                if (Fbcmd != null)
+                {
+                    Fbcmd.Dispose();
+                    Fbcmd = null;
+                }
             }
         }
 

@@ -102,5 +102,14 @@ namespace datamove.tests
             Assert.Empty(Window.MySqlRows("SELECT * FROM KQ_SHIFT"));
             Assert.Equal(new[] { "9|9" }, Window.MySqlRows("SELECT * FROM KQ_BAD"));
         }
+
+        [Fact]
+        public void FirebirdUpdatesReturnTheirFailures()
+        {
+            var firebird = new FirebirdExecute(((DatamoveForm)window.Form).SConStr);
+            Assert.Equal(-1, firebird.ExecuteUpdate("DROP TABLE NO_SUCH_TABLE"));
+            Assert.Equal(-1, firebird.ExecuteUpdateDB("DROP TABLE NO_SUCH_TABLE"));
+            firebird.CloseConn();
+        }
     }
 }
