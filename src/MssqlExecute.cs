@@ -100,10 +100,12 @@ namespace datamove
                 Mssqlcmd.Transaction = Mssqltran;
 
                 // Only a leading "EXECUTE", after trimming and ignoring case, switches to stored
-                // procedure mode; any other text runs as plain SQL.
+                // procedure mode, with the rest of the text as the procedure's name; any other
+                // text runs as plain SQL.
                 if (query.ToUpper().Trim().StartsWith("EXECUTE"))
                 {
                     Mssqlcmd.CommandType = CommandType.StoredProcedure;
+                    Mssqlcmd.CommandText = query.Trim().Substring("EXECUTE".Length).Trim();
                 }
                 else
                 {
@@ -176,29 +178,31 @@ namespace datamove
 
         public long ExecuteUpdateDB(string query)
         {
+            // This runs on a fresh connection of its own, in its own transaction, outside any
+            // transaction begun by startTran on m_conn; the connection is closed at the end.
+            SqlConnection conn = new SqlConnection(connectionString);
             try
             {
-                // This replaces m_conn with a fresh connection, so it runs outside any transaction
-                // begun by startTran on the old one.
-                m_conn = new SqlConnection(connectionString);
-                m_conn.Open();
-                Mssqlcmd = new SqlCommand(query, m_conn);
+                conn.Open();
+                Mssqlcmd = new SqlCommand(query, conn);
+                Mssqlcmd.Transaction = conn.BeginTransaction();
                 // This check does not trim and is case-insensitive, so leading whitespace makes
                 // the text run as plain SQL.
                 if (query.ToLower().StartsWith("execute"))
                 {
                     Mssqlcmd.CommandType = CommandType.StoredProcedure;
+                    Mssqlcmd.CommandText = query.Substring("execute".Length).Trim();
                 }
                 else
                 {
                     Mssqlcmd.CommandType = CommandType.Text;
                 }
                 Mssqlcmd.ExecuteNonQuery();
-                Mssqltran.Commit();
+                Mssqlcmd.Transaction.Commit();
             }
             catch (SqlException ex)
             {
-               
+                return -1;
             }
             finally
             {
@@ -207,6 +211,7 @@ namespace datamove
                     Mssqlcmd.Dispose();
                     Mssqlcmd = null;
                 }
+                conn.Close();
             }
             return 0;
         }
@@ -221,9 +226,8 @@ namespace datamove
             DataSet set = new DataSet();
             try
             {
-                m_conn = new SqlConnection(connectionString);
-                m_conn.Open();
-                Mssqlcmd = new SqlCommand(query, m_conn);
+                // A fresh connection of its own, which Fill opens and closes again.
+                Mssqlcmd = new SqlCommand(query, new SqlConnection(connectionString));
                 SqlDataAdapter dg;
                 dg = new SqlDataAdapter(Mssqlcmd);
                 dg.Fill(set);
@@ -392,9 +396,8 @@ namespace datamove
                 }
                 else
                 {
-                    // Other DbTypes are cast by their number, which can give a different SqlDbType
-                    // than the one meant.
-                    returnParam[i].SqlDbType = (System.Data.SqlDbType)parameters[i].DbType;
+                    // Other DbTypes are set as they are; SqlParameter picks the matching SqlDbType.
+                    returnParam[i].DbType = parameters[i].DbType;
                 }
             }
             return returnParam;
