@@ -129,10 +129,9 @@ namespace datamove
             btnMove.Enabled = false;
             btnLtoRALL.Enabled = false;
             btnRtoLALL.Enabled = false;
-            // KQZ_ATTRULE in MySQL is emptied before the emptiness check. This happens even if the
-            // check later cancels the move, and even if that table was not selected.
+            // KQZ_ATTRULE in MySQL is emptied only when it is chosen and the check below lets the
+            // move go on; its rows do not count against that check.
             string strm = "delete from KQZ_ATTRULE";
-            mysqlExecute.ExecuteNonQuery(strm);
 
             string[] tableName = new string[lvDestination.Items.Count];
             int tablenum = 0;
@@ -144,17 +143,16 @@ namespace datamove
             string tablenum2, countstr;
             foreach (ListViewItem item in lvDestination.Items)
             {
-                // information_schema.TABLES is matched by name only, not by schema. A table with
-                // the same name in another MySQL database would also count.
-                countstr = String.Format("SELECT count(*) from information_schema.TABLES where TABLE_NAME='{0}'", item.Text.ToString().Replace("'", "''"));
+                // information_schema.TABLES is matched by name in this connection's database.
+                countstr = String.Format("SELECT count(*) from information_schema.TABLES where TABLE_SCHEMA=database() and TABLE_NAME='{0}'", item.Text.ToString().Replace("'", "''"));
                 mysqlExecute.ExcuteQuery(countstr, out dr);
                 dr.Read();
                 tablenum2 = dr[0].ToString();
                 dr.Dispose();
                 dr.Close();
 
-                // The row count is checked only when exactly one match exists. Tables that are
-                // missing or ambiguous are still passed on for transfer.
+                // The row count is checked only when the table exists. Missing tables are still
+                // passed on for transfer.
                 if (tablenum2 == "1")
                 {
                     tableName[tablenum++] = item.Text.ToString();
@@ -163,7 +161,7 @@ namespace datamove
                     mysqlExecute.ExcuteQuery(selstr, out dr);
                     while (dr.Read())
                     {
-                        if (dr[0].ToString() != "0")
+                        if (dr[0].ToString() != "0" && item.Text.ToString() != "KQZ_ATTRULE")
                         {
                             datastr = datastr + item.Text.ToString() + ",";
                             CouldEmpty = false;
@@ -182,8 +180,7 @@ namespace datamove
             }
 
             // If any target table has rows, the whole move is refused and the buttons are
-            // re-enabled. Nothing has been transferred at this point, though the KQZ_ATTRULE
-            // delete has already run.
+            // re-enabled. Nothing has been transferred or deleted at this point.
             if (!CouldEmpty)
             {
                 MessageBox.Show("MYSQL中,表：" + datastr + "不为空，如进行数据迁移，需先将表清空");
@@ -198,6 +195,10 @@ namespace datamove
 
             dr.Dispose();
             dr.Close();
+            if (Array.IndexOf(tableName, "KQZ_ATTRULE") >= 0)
+            {
+                mysqlExecute.ExecuteNonQuery(strm);
+            }
             Refrash(tableName);
         }
 

@@ -12,7 +12,8 @@ namespace datamove.tests
         public DatamoveTests(Window window)
         {
             this.window = window;
-            Window.MySqlRun("DELETE FROM KQ_SHIFT", "DELETE FROM KQ_BAD", "DELETE FROM KQZ_Rule", "DELETE FROM KQZ_Employee");
+            Window.MySqlRun("DELETE FROM KQ_SHIFT", "DELETE FROM KQ_BAD", "DELETE FROM KQZ_Rule", "DELETE FROM KQZ_Employee",
+                "DELETE FROM KQZ_ATTRULE", "INSERT INTO KQZ_ATTRULE VALUES (42)");
         }
 
         [Fact]
@@ -22,7 +23,7 @@ namespace datamove.tests
             var tables = window.Rows("lvSource");
             tables.AddRange(window.Rows("lvDestination"));
             tables.Sort(string.CompareOrdinal);
-            Assert.Equal(new[] { "KQZ_EMPLOYEE", "KQZ_RULE", "KQ_BAD", "KQ_SHIFT", "MJ_DOOR", "R_SHIFT_PRD" }, tables);
+            Assert.Equal(new[] { "KQZ_ATTRULE", "KQZ_EMPLOYEE", "KQZ_RULE", "KQ_BAD", "KQ_SHIFT", "MJ_DOOR", "R_SHIFT_PRD" }, tables);
         }
 
         [Fact]
@@ -41,7 +42,7 @@ namespace datamove.tests
         {
             window.Click("btnLtoRALL");
             Assert.Empty(window.Rows("lvSource"));
-            Assert.Equal(6, window.Rows("lvDestination").Count);
+            Assert.Equal(7, window.Rows("lvDestination").Count);
             window.Click("btnRtoLALL");
             Assert.Empty(window.Rows("lvDestination"));
             var source = window.Rows("lvSource");
@@ -63,19 +64,20 @@ namespace datamove.tests
         [Fact]
         public void MigrationCopiesEveryChosenTable()
         {
-            window.Choose("KQ_SHIFT", "R_SHIFT_PRD", "KQZ_RULE", "KQZ_EMPLOYEE");
+            window.Choose("KQ_SHIFT", "R_SHIFT_PRD", "KQZ_RULE", "KQZ_EMPLOYEE", "KQZ_ATTRULE");
             var messages = window.Move();
 
             Assert.Single(messages);
             Assert.StartsWith("数据迁移完成共用时", messages[0]);
             var results = window.Rows("lvResult");
             results.Sort(string.CompareOrdinal);
-            Assert.Equal(new[] { "KQZ_EMPLOYEE,1,1", "KQZ_Rule,1,1", "KQ_SHIFT,2,2", "R_SHIFT_PRD,0,0", "总和,4,4" }, results);
+            Assert.Equal(new[] { "KQZ_ATTRULE,1,1", "KQZ_EMPLOYEE,1,1", "KQZ_Rule,1,1", "KQ_SHIFT,2,2", "R_SHIFT_PRD,0,0", "总和,5,5" }, results);
             Assert.Equal(new[] {
                 "1|2|3000000000|1.5|AB|day \\ shift|2024-01-02|08:30:00|2024-01-02 08:30:00",
                 "2|||2.5|||||" }, Window.MySqlRows("SELECT ID, CODE, BIG, RATE, TAG, NAME, CONCAT(WDATE), CONCAT(WTIME), CONCAT(STAMP) FROM KQ_SHIFT ORDER BY ID"));
             Assert.Equal(new[] { "7|01-02-FF" }, Window.MySqlRows("SELECT * FROM KQZ_Rule"));
             Assert.Equal(new[] { "5|li|89-50-4E-47|" }, Window.MySqlRows("SELECT * FROM KQZ_Employee"));
+            Assert.Equal(new[] { "7" }, Window.MySqlRows("SELECT * FROM KQZ_ATTRULE"));
         }
 
         [Fact]
@@ -88,6 +90,7 @@ namespace datamove.tests
             Assert.Equal(new[] { "KQ_BAD,2,1", "总和,2,1" }, window.Rows("lvResult"));
             Assert.Equal(new[] { "2|3.5" }, Window.MySqlRows("SELECT * FROM KQ_BAD"));
             Assert.Contains("表KQ_BAD第1条数据", File.ReadAllText(@"C:\log.log"));
+            Assert.Equal(new[] { "42" }, Window.MySqlRows("SELECT * FROM KQZ_ATTRULE"));
         }
 
         [Fact]
@@ -101,6 +104,7 @@ namespace datamove.tests
             Assert.Equal(new[] { "MYSQL中,表：KQ_BAD,不为空，如进行数据迁移，需先将表清空" }, window.Move());
             Assert.Empty(Window.MySqlRows("SELECT * FROM KQ_SHIFT"));
             Assert.Equal(new[] { "9|9" }, Window.MySqlRows("SELECT * FROM KQ_BAD"));
+            Assert.Equal(new[] { "42" }, Window.MySqlRows("SELECT * FROM KQZ_ATTRULE"));
         }
 
         [Fact]

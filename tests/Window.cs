@@ -38,20 +38,23 @@ namespace datamove.tests
                     "CREATE TABLE R_SHIFT_PRD (ID INTEGER)",
                     "CREATE TABLE KQZ_RULE (RULEID INTEGER, RULESTR BLOB SUB_TYPE 0)",
                     "CREATE TABLE KQZ_EMPLOYEE (EMPLOYEEID INTEGER, NAME VARCHAR(20), PHOTO BLOB SUB_TYPE 0, HDCPINFO BLOB SUB_TYPE 0)",
+                    "CREATE TABLE KQZ_ATTRULE (ID INTEGER)",
                     "CREATE TABLE KQZ_DZ1 (ID INTEGER)", "CREATE TABLE KQCX1 (ID INTEGER)", "CREATE TABLE KQZ_LOG (ID INTEGER)", "CREATE TABLE OTHER (ID INTEGER)",
                     "CREATE VIEW KQ_VIEW AS SELECT ID FROM MJ_DOOR",
                     "INSERT INTO KQ_SHIFT VALUES (1, 2, 3000000000, 1.5, 'AB', 'day \\ shift', '2024-01-02', '08:30:00', '2024-01-02 08:30:00')",
                     "INSERT INTO KQ_SHIFT (ID, RATE) VALUES (2, 2.5)",
                     "INSERT INTO KQ_BAD VALUES (1, NULL)", "INSERT INTO KQ_BAD VALUES (2, 3.5)",
+                    "INSERT INTO KQZ_ATTRULE VALUES (7)",
                     "INSERT INTO KQZ_RULE VALUES (7, x'0102FF')",
                     "INSERT INTO KQZ_EMPLOYEE VALUES (5, 'li', x'89504E47', NULL)" })
                 {
                     new FbCommand(sql, conn).ExecuteNonQuery();
                 }
             }
-            MySqlRun("DROP TABLE IF EXISTS KQ_SHIFT, KQ_BAD, MJ_DOOR, R_SHIFT_PRD, KQZ_Rule, KQZ_Employee",
+            MySqlRun("DROP TABLE IF EXISTS KQ_SHIFT, KQ_BAD, MJ_DOOR, R_SHIFT_PRD, KQZ_Rule, KQZ_Employee, KQZ_ATTRULE",
                 "CREATE TABLE KQ_SHIFT (ID INT, CODE SMALLINT, BIG BIGINT, RATE FLOAT, TAG CHAR(4), NAME VARCHAR(40), WDATE DATE, WTIME TIME, STAMP DATETIME)",
                 "CREATE TABLE KQ_BAD (ID INT, RATE FLOAT)", "CREATE TABLE MJ_DOOR (ID INT)", "CREATE TABLE R_SHIFT_PRD (ID INT)",
+                "CREATE TABLE KQZ_ATTRULE (ID INT)",
                 "CREATE TABLE KQZ_Rule (RuleID BIGINT, RuleStr BLOB)",
                 "CREATE TABLE KQZ_Employee (EmployeeID BIGINT, NAME VARCHAR(20), Photo BLOB, HDCPINFO BLOB)");
 
