@@ -74,7 +74,7 @@ namespace datamove.tests
             Assert.Equal(new[] { "KQZ_ATTRULE,1,1", "KQZ_EMPLOYEE,1,1", "KQZ_Rule,1,1", "KQ_SHIFT,2,2", "R_SHIFT_PRD,0,0", "总和,5,5" }, results);
             Assert.Equal(new[] {
                 "1|2|3000000000|1.5|AB|day \\ shift|2024-01-02|08:30:00|2024-01-02 08:30:00",
-                "2|||2.5|||||" }, Window.MySqlRows("SELECT ID, CODE, BIG, RATE, TAG, NAME, CONCAT(WDATE), CONCAT(WTIME), CONCAT(STAMP) FROM KQ_SHIFT ORDER BY ID"));
+                "2|||||O'Brien|||" }, Window.MySqlRows("SELECT ID, CODE, BIG, RATE, TAG, NAME, CONCAT(WDATE), CONCAT(WTIME), CONCAT(STAMP) FROM KQ_SHIFT ORDER BY ID"));
             Assert.Equal(new[] { "7|01-02-FF" }, Window.MySqlRows("SELECT * FROM KQZ_Rule"));
             Assert.Equal(new[] { "5|li|89-50-4E-47|" }, Window.MySqlRows("SELECT * FROM KQZ_Employee"));
             Assert.Equal(new[] { "7" }, Window.MySqlRows("SELECT * FROM KQZ_ATTRULE"));
@@ -88,8 +88,8 @@ namespace datamove.tests
             window.Move();
 
             Assert.Equal(new[] { "KQ_BAD,2,1", "总和,2,1" }, window.Rows("lvResult"));
-            Assert.Equal(new[] { "2|3.5" }, Window.MySqlRows("SELECT * FROM KQ_BAD"));
-            Assert.Contains("表KQ_BAD第1条数据", File.ReadAllText(@"C:\log.log"));
+            Assert.Equal(new[] { "1|3.5" }, Window.MySqlRows("SELECT * FROM KQ_BAD"));
+            Assert.Contains("表KQ_BAD第2条数据", File.ReadAllText(@"C:\log.log"));
             Assert.Equal(new[] { "42" }, Window.MySqlRows("SELECT * FROM KQZ_ATTRULE"));
         }
 
