@@ -30,10 +30,16 @@ namespace datamove.tests
         public void ConnectionChecksRefuseEmptyFieldsAndBadConnections()
         {
             MessageBoxes.Take();
-            BeforeMove.FireBirdTest("localhost", "", "SYSDBA", "masterkey");
-            BeforeMove.mysqlTest("127.0.0.1", Window.MySqlDatabase, "datamove_test", "", "datamove_test");
-            BeforeMove.FireBirdTest("localhost", window.FirebirdFile + ".missing", "SYSDBA", "masterkey");
-            BeforeMove.mysqlTest("127.0.0.1", Window.MySqlDatabase, "datamove_test", Window.MySqlPort, "wrong");
+            // On the window's thread, as Main runs them: Mono's X11 driver is not safe for a
+            // second thread of windows.
+            window.Ui(() =>
+            {
+                BeforeMove.FireBirdTest("localhost", "", "SYSDBA", "masterkey");
+                BeforeMove.mysqlTest("127.0.0.1", Window.MySqlDatabase, "datamove_test", "", "datamove_test");
+                BeforeMove.FireBirdTest("localhost", window.FirebirdFile + ".missing", "SYSDBA", "masterkey");
+                BeforeMove.mysqlTest("127.0.0.1", Window.MySqlDatabase, "datamove_test", Window.MySqlPort, "wrong");
+                return 0;
+            });
             Assert.Equal(new[] { "请将数据库信息填写完整", "请将数据库信息填写完整", "数据库连接失败!", "数据库连接失败!" }, MessageBoxes.Take());
         }
 
