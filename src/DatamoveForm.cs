@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Data.Common;
 using System.Data;
 using MySql.Data.MySqlClient;
-using HFSQL = FirebirdSql.Data.FirebirdClient;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
