@@ -101,7 +101,7 @@ namespace datamove
             }
         }
 
-        public void Refrash(string[] tableName)
+        public void BeginTransfer(string[] tableName)
         {
 
             ReadAndInsertHandler readAndInsertDel = new ReadAndInsertHandler(TransferDataOfTable);
@@ -139,20 +139,20 @@ namespace datamove
             bool CouldEmpty = true;
 
             //判断目标库中的表是否存在，是否为空
-            string tablenum2, countstr;
+            string tablecount, countstr;
             foreach (ListViewItem item in lvDestination.Items)
             {
                 // information_schema.TABLES is matched by name in this connection's database.
                 countstr = String.Format("SELECT count(*) from information_schema.TABLES where TABLE_SCHEMA=database() and TABLE_NAME='{0}'", item.Text.ToString().Replace("'", "''"));
                 mysqlExecute.ExcuteQuery(countstr, out dr);
                 dr.Read();
-                tablenum2 = dr[0].ToString();
+                tablecount = dr[0].ToString();
                 dr.Dispose();
                 dr.Close();
 
                 // The row count is checked only when the table exists. Missing tables are still
                 // passed on for transfer.
-                if (tablenum2 == "1")
+                if (tablecount == "1")
                 {
                     tableName[tablenum++] = item.Text.ToString();
                     //判断目标库是否为空
@@ -198,7 +198,7 @@ namespace datamove
             {
                 mysqlExecute.ExecuteNonQuery(strm);
             }
-            Refrash(tableName);
+            BeginTransfer(tableName);
         }
 
         //生成脚本生成临时表
@@ -261,7 +261,7 @@ end ";
         /// <param name="tableName"></param>
         private void TransferDataOfTable(string[] tableName)
         {
-            // CouldMove blocks the list-move buttons while this runs on a worker thread. SuccRai
+            // CouldMove blocks the list-move buttons while this runs on a worker thread. ShowResult
             // sets it back to true on the UI thread.
             CouldMove = false;
             SW.Reset();
@@ -465,7 +465,7 @@ end ";
                 }
             }
 
-            // lvList rows are "name,total,success" strings. SuccRai splits them on commas, so
+            // lvList rows are "name,total,success" strings. ShowResult splits them on commas, so
             // table names must not contain a comma.
             lvList.Add("总和" + "," + SumData.ToString() + "," + SumSuccess.ToString());
             SW.Stop();
@@ -480,14 +480,14 @@ end ";
             // Every call appends one entry between a BEGIN and an END marker at the end of the
             // file. OpenOrCreate plus the seek to the end keeps earlier entries.
             FileStream fs = new FileStream(@"C:\log.log", FileMode.OpenOrCreate, FileAccess.Write);
-            StreamWriter m_streamWriter = new StreamWriter(fs);
-            m_streamWriter.BaseStream.Seek(0, SeekOrigin.End);
+            StreamWriter streamWriter = new StreamWriter(fs);
+            streamWriter.BaseStream.Seek(0, SeekOrigin.End);
 
-            m_streamWriter.WriteLine("---------------------------------LOG BEGIN:" + System.DateTime.Now.ToString());
-            m_streamWriter.WriteLine(strLog);
-            m_streamWriter.WriteLine("---------------------------------LOG END:" + System.DateTime.Now.ToString());
-            m_streamWriter.Flush();
-            m_streamWriter.Close();
+            streamWriter.WriteLine("---------------------------------LOG BEGIN:" + System.DateTime.Now.ToString());
+            streamWriter.WriteLine(strLog);
+            streamWriter.WriteLine("---------------------------------LOG END:" + System.DateTime.Now.ToString());
+            streamWriter.Flush();
+            streamWriter.Close();
             fs.Close();
         }
 
@@ -529,14 +529,14 @@ end ";
 
         private void CallBackMethod(IAsyncResult ar)
         {
-            // The callback runs on the worker thread. BeginInvoke moves SuccRai onto the UI
+            // The callback runs on the worker thread. BeginInvoke moves ShowResult onto the UI
             // thread, where it can touch the controls.
-            this.BeginInvoke(new SuccRaiHandler(SuccRai));
+            this.BeginInvoke(new ShowResultHandler(ShowResult));
         }
 
-        private delegate void SuccRaiHandler();
+        private delegate void ShowResultHandler();
 
-        private void SuccRai()
+        private void ShowResult()
         {
             lvResult.Items.Clear();
             label1.Text = "";
