@@ -143,7 +143,7 @@ namespace datamove
             foreach (ListViewItem item in lvDestination.Items)
             {
                 // information_schema.TABLES is matched by name in this connection's database.
-                countstr = String.Format("SELECT count(*) from information_schema.TABLES where TABLE_SCHEMA=database() and TABLE_NAME='{0}'", item.Text.ToString().Replace("'", "''"));
+                countstr = String.Format("SELECT count(*) from information_schema.TABLES where TABLE_SCHEMA=database() and TABLE_NAME='{0}'", item.Text.Replace("'", "''"));
                 mysqlExecute.ExcuteQuery(countstr, out dr);
                 dr.Read();
                 tablecount = dr[0].ToString();
@@ -154,15 +154,15 @@ namespace datamove
                 // passed on for transfer.
                 if (tablecount == "1")
                 {
-                    tableName[tablenum++] = item.Text.ToString();
+                    tableName[tablenum++] = item.Text;
                     //判断目标库是否为空
-                    string selstr = String.Format("select count(*) from `{0}` ", item.Text.ToString().Replace("`", "``"));
+                    string selstr = String.Format("select count(*) from `{0}` ", item.Text.Replace("`", "``"));
                     mysqlExecute.ExcuteQuery(selstr, out dr);
                     while (dr.Read())
                     {
-                        if (dr[0].ToString() != "0" && item.Text.ToString() != "KQZ_ATTRULE")
+                        if (dr[0].ToString() != "0" && item.Text != "KQZ_ATTRULE")
                         {
-                            datastr = datastr + item.Text.ToString() + ",";
+                            datastr = datastr + item.Text + ",";
                             CouldEmpty = false;
                         }
                     }
@@ -171,7 +171,7 @@ namespace datamove
                 }
                 else
                 {
-                    tableName[tablenum++] = item.Text.ToString();
+                    tableName[tablenum++] = item.Text;
                     dr.Dispose();
                     dr.Close();
                     
@@ -274,13 +274,12 @@ end ";
             Creat();
             IDataReader dr = null;
             string strSql = "";
-            string strSql2 = "";
 
             foreach (var ttableName in tableName)         //遍历要迁移的表
             {
                 // KQZ_RULE skips PRO_INSERT because its rule data is binary. Its rows are inserted
                 // one by one with parameters and no explicit transaction.
-                if (ttableName.ToString() != "KQZ_RULE")
+                if (ttableName != "KQZ_RULE")
                 {
                     isstartTran = false;
                     
@@ -293,12 +292,11 @@ end ";
                         // PRO_INSERT fills DATA_EVMERIX with one ready-made MySQL INSERT text per
                         // source row, so the rows read below are complete statements, not data. It
                         // clears DATA_EVMERIX first, so each table sees only its own statements.
-                        strSql = String.Format("EXECUTE PROCEDURE PRO_INSERT('{0}')", ttableName.ToString().Replace("'", "''"));   //生成插入脚本到临时表
+                        strSql = String.Format("EXECUTE PROCEDURE PRO_INSERT('{0}')", ttableName.Replace("'", "''"));   //生成插入脚本到临时表
                         fbExecute.ExecuteNonQuery(strSql);
                         datanum = 0;
                         successnum = 0;
-                        strSql2 = "SELECT * FROM DATA_EVMERIX ";
-                        fbExecute.ExcuteQuery(strSql2, out dr);
+                        fbExecute.ExcuteQuery("SELECT * FROM DATA_EVMERIX ", out dr);
                         // Rows run inside a MySQL transaction that is committed and reopened after
                         // every 1000 successful statements. A failure therefore leaves earlier
                         // batches committed, and the final commit below closes the last partial
@@ -307,7 +305,7 @@ end ";
                         while (dr.Read())
                         {
                             datanum++;
-                            ShowContentInLabel("正在操作表" + ttableName.ToString() + "第" + datanum.ToString() + "行");
+                            ShowContentInLabel("正在操作表" + ttableName + "第" + datanum.ToString() + "行");
                             errorDataNum = datanum;
                             strSql = dr[0].ToString();                                          ///执行从Firebird中读出的语句到MYSQL中
 
@@ -333,7 +331,7 @@ end ";
                             }
                             else
                             {
-                                WriteLog("表" + ttableName.ToString() + "第" + errorDataNum.ToString() + "条数据");
+                                WriteLog("表" + ttableName + "第" + errorDataNum.ToString() + "条数据");
                             }
                         }
                         // This commit runs even if the table produced no rows, so it must be safe
@@ -345,7 +343,7 @@ end ";
                         // column query skips the BLOB type. Photo and HDCPINFO are therefore
                         // copied afterwards by updating rows already inserted for the same
                         // employeeid.
-                        if (ttableName.ToString().ToUpper() == "KQZ_EMPLOYEE")//照片表为二进制，特殊处理
+                        if (ttableName.ToUpper() == "KQZ_EMPLOYEE")//照片表为二进制，特殊处理
                         {
                             string selStr = "select employeeid,photo,HDCPINFO from KQZ_Employee";
                             DataTable dtdata = null;
@@ -363,8 +361,7 @@ end ";
                                 // (DBNull). Any other value is cast directly to byte[].
                                 if (dtdata.Rows[i][1].ToString() != "")
                                 {
-                                    byte[] data = (byte[])dtdata.Rows[i][1];
-                                    parms[1].Value = data;
+                                    parms[1].Value = (byte[])dtdata.Rows[i][1];
                                 }
                                 else
                                 {
@@ -372,18 +369,17 @@ end ";
                                 }
                                 if (dtdata.Rows[i][2].ToString() != "")
                                 {
-                                    byte[] data1 = (byte[])dtdata.Rows[i][2];
-                                    parms[2].Value = data1;
+                                    parms[2].Value = (byte[])dtdata.Rows[i][2];
                                 }
                                 else
                                 {
                                     parms[2].Value = DBNull.Value;
                                 }
-                                strSql = String.Format("update KQZ_Employee set photo=@photo,hdcpinfo=@hdcpinfo where employeeid=@EmployeeID");
+                                strSql = "update KQZ_Employee set photo=@photo,hdcpinfo=@hdcpinfo where employeeid=@EmployeeID";
                                 mysqlExecute.ExecuteNonQuery(strSql, parms);
                             }
                         }
-                        lvList.Add(ttableName.ToString() + "," + datanum.ToString() + "," + successnum.ToString());
+                        lvList.Add(ttableName + "," + datanum.ToString() + "," + successnum.ToString());
 
                         SumData = SumData + datanum;
                         SumSuccess = SumSuccess + successnum;
@@ -395,8 +391,8 @@ end ";
                             mysqlExecute.comTran();
                             isstartTran = false;
                         }
-                        lvList.Add(ttableName.ToString() + "," + "失败" + "," + "失败");
-                        WriteLog("表" + ttableName.ToString() + "第" + errorDataNum.ToString() + "条数据");
+                        lvList.Add(ttableName + "," + "失败" + "," + "失败");
+                        WriteLog("表" + ttableName + "第" + errorDataNum.ToString() + "条数据");
                         continue;
                     }
                     finally
@@ -427,7 +423,7 @@ end ";
                             // throws, which sends the whole table to the catch block below.
                             byte[] RuleStr = (byte[])dtdata.Rows[i][1];                     //data中保存了规则数据
                             Int32 RuleId = Convert.ToInt32(dtdata.Rows[i][0]);              //规则id
-                            strSql = String.Format("INSERT INTO  KQZ_Rule (RuleID,RuleStr) VALUES  (@RULEID,@RULESTR)");
+                            strSql = "INSERT INTO  KQZ_Rule (RuleID,RuleStr) VALUES  (@RULEID,@RULESTR)";
                             SqlParameter[] parms = {
                                                 new SqlParameter("@RULEID",SqlDbType.BigInt),
                                                 new SqlParameter("@RULESTR",SqlDbType.Image)
@@ -450,8 +446,8 @@ end ";
                     }
                     catch (Exception)
                     {
-                        lvList.Add(ttableName.ToString() + "," + "失败" + "," + "失败");
-                        WriteLog("表" + ttableName.ToString() + "第" + errorDataNum.ToString() + "条数据");
+                        lvList.Add(ttableName + "," + "失败" + "," + "失败");
+                        WriteLog("表" + ttableName + "第" + errorDataNum.ToString() + "条数据");
                         continue;
                     }
                     finally
@@ -543,8 +539,7 @@ end ";
             char[] charSplit = { ',' };
             foreach (string tempstr in lvList)
             {
-                var templine = new string[3];
-                templine = tempstr.Split(charSplit);
+                string[] templine = tempstr.Split(charSplit);
                 ListViewItem li = new ListViewItem(templine[0]);
                 li.SubItems.Add(templine[1]);
                 li.SubItems.Add(templine[2]);
