@@ -19,8 +19,8 @@ namespace datamove
         private const string STR_Update_sqlserversql = "update.sql";
         private const string STR_FILDTABLES = "SELECT RDB$RELATION_NAME from RDB$RELATIONS WHERE RDB$SYSTEM_FLAG = 0 AND RDB$VIEW_BLR IS NULL AND RDB$RELATION_NAME = 'SYS_CONF'";
        
-        public FbConnection m_conn;//FirebirdSql.Data.FirebirdClient.FbConnection
-        private FbCommand Fbcmd;//FirebirdSql.Data.FirebirdClient.FbCommand
+        public FbConnection m_conn;
+        private FbCommand Fbcmd;
         public string connectionString = "";        //数据源
 
         /// <summary>
@@ -28,7 +28,7 @@ namespace datamove
         /// </summary>
         public FirebirdExecute(string strcon)
         {
-            m_conn = new FirebirdSql.Data.FirebirdClient.FbConnection(strcon);
+            m_conn = new FbConnection(strcon);
             connectionString = m_conn.ConnectionString;
             m_conn.Open();
         }
@@ -51,10 +51,10 @@ namespace datamove
         {
             // Each call runs in its own transaction that is committed or rolled back here, so
             // statements are not grouped across calls.
-            FirebirdSql.Data.FirebirdClient.FbTransaction tran = this.m_conn.BeginTransaction();
+            FbTransaction tran = this.m_conn.BeginTransaction();
             try
             {
-                Fbcmd = new FirebirdSql.Data.FirebirdClient.FbCommand(query, m_conn);                
+                Fbcmd = new FbCommand(query, m_conn);                
 
                 Fbcmd.Transaction = tran;
 
@@ -78,7 +78,7 @@ namespace datamove
 
                 tran.Commit();
             }
-            catch (FirebirdSql.Data.FirebirdClient.FbException ex)
+            catch (FbException ex)
             {
                 tran.Rollback();
                 // Firebird errors are rethrown with their full text; other exception types are
@@ -110,12 +110,12 @@ namespace datamove
                 if (query.ToUpper().Trim().StartsWith("PROCEDURE"))
                 {
                     query = "EXECUTE " + query;
-                    Fbcmd = new FirebirdSql.Data.FirebirdClient.FbCommand(query, m_conn);
+                    Fbcmd = new FbCommand(query, m_conn);
                     Fbcmd.CommandType = CommandType.StoredProcedure;
                 }
                 else
                 {
-                    Fbcmd = new FirebirdSql.Data.FirebirdClient.FbCommand(query, m_conn);
+                    Fbcmd = new FbCommand(query, m_conn);
                     Fbcmd.CommandType = CommandType.Text;
                 }
 
@@ -129,7 +129,7 @@ namespace datamove
                 Fbcmd.ExecuteNonQuery();
 
             }
-            catch (FirebirdSql.Data.FirebirdClient.FbException ex)
+            catch (FbException)
             {
                 return -1;
             }
@@ -162,7 +162,7 @@ namespace datamove
 
                 return 0;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 throw new System.ApplicationException("error");
             }
@@ -185,7 +185,7 @@ namespace datamove
                 Fbcmd.ExecuteNonQuery();
 
             }
-            catch (FirebirdSql.Data.FirebirdClient.FbException ex)
+            catch (FbException)
             {
                 return -1;
             }
@@ -262,7 +262,7 @@ namespace datamove
             string sqlScript = "";
             // The script file is looked up next to the running assembly, not in the current
             // working directory.
-            string exepath = string.Format("{0}", Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location));
+            string exepath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             if (!Directory.Exists(exepath))
             {
                 Directory.CreateDirectory(exepath);
@@ -287,7 +287,7 @@ namespace datamove
             }
             catch (System.Exception ex)
             {
-                throw new ApplicationException(ex.Message.ToString());
+                throw new ApplicationException(ex.Message);
             }
 
             return true;

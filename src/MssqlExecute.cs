@@ -121,7 +121,7 @@ namespace datamove
                 }
                 Mssqlcmd.ExecuteNonQuery();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                // Any failure is reported only as -1, and the exception is dropped; callers must
                // check for -1 because no error escapes.
@@ -165,7 +165,7 @@ namespace datamove
 
                 return 0;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 if (m_conn.State == ConnectionState.Open)
                     m_conn.Close();
@@ -200,7 +200,7 @@ namespace datamove
                 Mssqlcmd.ExecuteNonQuery();
                 Mssqlcmd.Transaction.Commit();
             }
-            catch (SqlException ex)
+            catch (SqlException)
             {
                 return -1;
             }
