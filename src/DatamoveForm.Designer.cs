@@ -212,7 +212,6 @@ namespace datamove
         private System.Windows.Forms.Label label1;
         private System.Windows.Forms.Button btnLtoRALL;
         private System.Windows.Forms.Button btnRtoLALL;
-        private System.Windows.Forms.Button button1;
 
 
     }
